@@ -47,10 +47,10 @@ namespace Syvalio.QueryBuilder
                                 case QueryFramework.Dialects.MySql:
                                     instance = new MySqlProcessor();
                                     break;
-                                case QueryFramework.Dialects.MsSql2000:
+                                case QueryFramework.Dialects.MSSql2000Dialect:
                                     instance = new MsSql2000Processor();
                                     break;
-                                case QueryFramework.Dialects.MsSql2005:
+                                case QueryFramework.Dialects.MSSql2005Dialect:
                                     instance = new MsSql2005Processor();
                                     break;
                             }
@@ -470,9 +470,9 @@ namespace Syvalio.QueryBuilder
                     {
                         sb.Append(" ");
 
-                        if (sp.ExternalUnion == FilterUnion.None)
+                        if (sp.ExternalUnion == FilterUnion.NotSet)
                         {
-                            if (searchFiltersCollection.DefaultUnion != FilterUnion.None)
+                            if (searchFiltersCollection.DefaultUnion != FilterUnion.NotSet)
                             {
                                 sb.Append(searchFiltersCollection.DefaultUnion.ToString().ToUpperInvariant());
                             }

@@ -36,8 +36,8 @@ namespace Syvalio.QueryExecutor
                             switch (QueryFrameworkConfiguration.Dialect)
                             {
                                 // Both SQL Server dialects share one provider.
-                                case Dialects.MsSql2005:
-                                case Dialects.MsSql2008:
+                                case Dialects.MSSql2000Dialect:
+                                case Dialects.MSSql2005Dialect:
                                     instance = new Syvalio.QueryExecutor.SqlClient.MsSqlDataProvider();
                                     break;
                                 case Dialects.MySql:

@@ -997,7 +997,7 @@ namespace Syvalio.QueryObjects
                     primaryKeyDatabaseField,
                     SqlOperator.Equals,
                     primaryKeyValue,
-                    ExpressionType.SQL);
+                    ExpressionType.Primitive);
             }
             else
             {
