@@ -110,8 +110,8 @@ namespace Syvalio.QueryBuilder
             {
                 if ((data.Length > 0) && (data.IndexOf("=") > 0))
                 {
-                    // For "a=b=c" only "b" is kept after the first '='; later pieces are dropped.
-                    keys = data.Split(new char[] { '=' });
+                    // The value keeps all that follows the first '=', so "a=b=c" gives "b=c".
+                    keys = data.Split(new char[] { '=' }, 2);
 
                     // Keys and values are trimmed, and a repeated key overwrites its earlier
                     // value, e.g. "server=a;server=b" keeps "b".

@@ -23,15 +23,15 @@ namespace Syvalio.QueryBuilder
       string sqlColumn;
       OrderDirection direction = OrderDirection.Asc;
 
-      // The suffix is matched without needing a space before it, so a name ending in those letters
-      // loses them; "price desc" gives "price " with Desc.
-      if (sqlUpper.EndsWith("DESC"))
+      // Only a separate word is a direction: "price desc" gives "price " with Desc, while
+      // "UnitDesc" stays a column name.
+      if (sqlUpper.EndsWith(" DESC"))
       {
         sqlColumn = sql.Substring(0, sql.Length - 4);
 
         direction = OrderDirection.Desc;
       }
-      else if (sqlUpper.EndsWith("ASC"))
+      else if (sqlUpper.EndsWith(" ASC"))
       {
         sqlColumn = sql.Substring(0, sql.Length - 3);
 

@@ -48,7 +48,9 @@ namespace Syvalio.QueryBuilder
       SearchCondition clone = new SearchCondition();
       clone.Negative = this.Negative;
       clone.ExternalUnion = this.ExternalUnion;
-      // Filters are deep copied, along with the negation and the union to its parent.
+      clone.DefaultFiltersUnion = this.DefaultFiltersUnion;
+      // Filters are deep copied, along with the negation, the union to its parent and the union
+      // between its own filters.
       clone.filters = (SearchFiltersCollection) this.Filters.Clone();
       return clone;
     }
