@@ -67,8 +67,8 @@ namespace Syvalio.QueryExecutor.MySql
         public override DbDataReader ExecuteReader(DbTransaction transaction, CommandType commandType, string commandText, params DbParameter[] parameters)
         {
             MySqlCommand cmd = new MySqlCommand();
-            // Only the transaction is set; the command's connection is left empty, so execution
-            // depends on the provider taking the connection from the transaction.
+            // The command runs on the transaction and its connection.
+            cmd.Connection = (MySqlConnection)transaction.Connection;
             cmd.Transaction = (MySqlTransaction)transaction;
             cmd.CommandText = commandText;
             cmd.CommandType = commandType;
@@ -99,6 +99,7 @@ namespace Syvalio.QueryExecutor.MySql
         public override int ExecuteNonQuery(DbTransaction transaction, CommandType commandType, string commandText, params DbParameter[] parameters)
         {
             MySqlCommand cmd = new MySqlCommand();
+            cmd.Connection = (MySqlConnection)transaction.Connection;
             cmd.Transaction = (MySqlTransaction)transaction;
             cmd.CommandText = commandText;
             cmd.CommandType = commandType;
@@ -129,6 +130,7 @@ namespace Syvalio.QueryExecutor.MySql
         public override object ExecuteScalar(DbTransaction transaction, CommandType commandType, string commandText, params DbParameter[] parameters)
         {
             MySqlCommand cmd = new MySqlCommand();
+            cmd.Connection = (MySqlConnection)transaction.Connection;
             cmd.Transaction = (MySqlTransaction)transaction;
             cmd.CommandText = commandText;
             cmd.CommandType = commandType;

@@ -65,13 +65,13 @@ namespace Syvalio.QueryExecutor.OleDb
         }
 
         /// <summary>
-        /// The command only gets a transaction, and its connection is never set. It therefore
-        /// depends on the OleDb command accepting a transaction without an explicit connection.
+        /// The command runs on the transaction and its connection.
         /// </summary>
         public override DbDataReader ExecuteReader(DbTransaction transaction, 
             CommandType commandType, string commandText, params DbParameter[] parameters)
         {
             OleDbCommand cmd = new OleDbCommand();
+            cmd.Connection = (OleDbConnection)transaction.Connection;
             cmd.Transaction = (OleDbTransaction)transaction;
             cmd.CommandText = commandText;
             cmd.CommandType = commandType;
@@ -106,6 +106,7 @@ namespace Syvalio.QueryExecutor.OleDb
             CommandType commandType, string commandText, params DbParameter[] parameters)
         {
             OleDbCommand cmd = new OleDbCommand();
+            cmd.Connection = (OleDbConnection)transaction.Connection;
             cmd.Transaction = (OleDbTransaction)transaction;
             cmd.CommandText = commandText;
             cmd.CommandType = commandType;
@@ -138,6 +139,7 @@ namespace Syvalio.QueryExecutor.OleDb
             CommandType commandType, string commandText, params DbParameter[] parameters)
         {
             OleDbCommand cmd = new OleDbCommand();
+            cmd.Connection = (OleDbConnection)transaction.Connection;
             cmd.Transaction = (OleDbTransaction)transaction;
             cmd.CommandText = commandText;
             cmd.CommandType = commandType;
