@@ -339,11 +339,14 @@ namespace Syvalio.QueryObjects
 
             Object instance = Activator.CreateInstance(type);
 
-            // The instance is returned even when nothing matched and throwOnNotFound is false. In
-            // that case it is left unfilled and is not null.
-            ActiveRecordBase.LoadByFilters(instance as ActiveRecordBase, filters, orders, throwOnNotFound);
+            // When nothing matched and throwOnNotFound is false, null is returned, as
+            // FindByPrimaryKey does.
+            if (ActiveRecordBase.LoadByFilters(instance as ActiveRecordBase, filters, orders, throwOnNotFound))
+            {
+                return instance;
+            }
 
-            return instance;
+            return null;
         }
 
         #endregion

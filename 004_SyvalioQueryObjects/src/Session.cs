@@ -273,10 +273,10 @@ namespace Syvalio.QueryObjects
                 throw new ArgumentNullException("transaction not defined");
             }
 
-            // The field still holds the disposed transaction afterwards, so IsInActiveTransaction
-            // stays true.
+            // The session is no longer in a transaction afterwards.
             transaction.Commit();
             transaction.Dispose();
+            transaction = null;
         }
 
         public void RollBack()
@@ -287,6 +287,7 @@ namespace Syvalio.QueryObjects
             }
 
             transaction.Rollback();
+            transaction = null;
         }
 
         #region IDisposable Members
