@@ -24,9 +24,21 @@ namespace Syvalio.QueryExecutor.SqlClient
         public override DbDataReader ExecuteReader(DbConnection connection, CommandType commandType, string commandText, bool externalConnection, params DbParameter[] parameters)
         {
             SqlParameter[] ps = CreaterParameterArray(parameters);
-            // The externalConnection flag is ignored here; the connection's lifetime is left to
-            // SqlHelper and to the caller, unlike the MySQL provider.
-            return SqlHelper.ExecuteReader((SqlConnection)connection, commandType, commandText, ps);
+            // With an external connection the caller owns the connection and must close it;
+            // otherwise closing the returned reader also closes the connection.
+            if (externalConnection)
+            {
+                return SqlHelper.ExecuteReader((SqlConnection)connection, commandType, commandText, ps);
+            }
+            SqlCommand cmd = new SqlCommand(commandText, (SqlConnection)connection);
+            cmd.CommandType = commandType;
+            if (ps != null)
+            {
+                cmd.Parameters.AddRange(ps);
+            }
+            SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            cmd.Parameters.Clear();
+            return reader;
         }
 
         public override int ExecuteNonQuery(DbConnection connection, CommandType commandType, string commandText, params DbParameter[] parameters)
@@ -65,9 +77,7 @@ namespace Syvalio.QueryExecutor.SqlClient
 
         public override DbDataReader ExecuteReader(DbConnection connection, CommandType commandType, string commandText, bool externalConnection)
         {
-            // externalConnection has no effect for SQL Server; this behaves the same as the
-            // overload with parameters.
-            return SqlHelper.ExecuteReader((SqlConnection)connection, commandType, commandText);
+            return ExecuteReader(connection, commandType, commandText, externalConnection, (DbParameter[])null);
         }
 
         public override DbDataReader ExecuteReader(DbTransaction transaction, CommandType commandType, string commandText, params DbParameter[] parameters)
