@@ -107,13 +107,13 @@ namespace Syvalio.QueryBuilder
         }
 
         /// <summary>
-        /// Copies only the table name and field values; InsertType is not copied and the clone
-        /// keeps the default.
+        /// Copies the table name, the insert type and the field values.
         /// </summary>
         public virtual Object Clone()
         {
             InsertClause ic = new InsertClause();
             ic.TableName = TableName;
+            ic.InsertType = InsertType;
             foreach (String fieldName in FieldValues.Fields )
             {
                 // Values are re-added by field name, so the clone gets its own collection, though

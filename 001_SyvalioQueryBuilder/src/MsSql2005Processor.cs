@@ -93,6 +93,8 @@ namespace Syvalio.QueryBuilder
         if (upperRowLimit < 0) { upperRowLimit = int.MaxValue; } // Overflow
         selectBuilder2.Where.Filters.Add("RowNumber", SqlOperator.LessOrEqual, upperRowLimit);
       }
+      // The page keeps the requested order, which the row numbers follow.
+      selectBuilder2.OrderFields.Add("RowNumber");
 
       string preQuery = base.Process(selectBuilder1); // base is needed: Process should generate a row list in this case
       string query = base.Process(selectBuilder2); // base is needed: Process should generate a row list in this case

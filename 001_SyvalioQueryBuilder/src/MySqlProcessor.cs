@@ -74,6 +74,11 @@ namespace Syvalio.QueryBuilder
             {
                 this.AppendQueryExpression("Limit", string.Format("LIMIT {0}", selectBuilder.Select.Limit), sb, false);
             }
+            else if (selectBuilder.Select.Offset > 0)
+            {
+                // MySQL takes OFFSET only after a LIMIT; the largest one keeps every row.
+                this.AppendQueryExpression("Limit", "LIMIT 18446744073709551615", sb, false);
+            }
 
             if (selectBuilder.Select.Offset > 0)
             {

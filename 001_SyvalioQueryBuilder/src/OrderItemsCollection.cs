@@ -32,14 +32,26 @@ namespace Syvalio.QueryBuilder
       if (string.IsNullOrEmpty(orderExpression))
         return;
 
-      // Each comma-separated part becomes one item, so a comma inside a function call splits that
-      // call apart.
-      string[] expressions = orderExpression.Split(',');
-
-      foreach (string item in expressions)
+      // Each part between commas outside parentheses becomes one item, so a function call with
+      // several arguments stays whole; a blank part, as after a trailing comma, adds nothing.
+      int depth = 0;
+      int start = 0;
+      for (int i = 0; i <= orderExpression.Length; i++)
       {
-        OrderItem orderItem = new OrderItem(item);
-        this.Add(orderItem);      
+        if (i == orderExpression.Length || (orderExpression[i] == ',' && depth == 0))
+        {
+          string item = orderExpression.Substring(start, i - start);
+          if (item.Trim().Length > 0)
+          {
+            OrderItem orderItem = new OrderItem(item);
+            this.Add(orderItem);
+          }
+          start = i + 1;
+        }
+        else if (orderExpression[i] == '(')
+          depth++;
+        else if (orderExpression[i] == ')')
+          depth--;
       }
     }
 

@@ -99,7 +99,7 @@ namespace Syvalio.QueryBuilder
             }
             else
             {
-                throw new ArgumentException("ColumnNameOrExpression", "Column name cannot be empty");
+                throw new ArgumentException("Column name cannot be empty", "ColumnNameOrExpression");
             }
 
             if (field.Alias != null)
@@ -409,14 +409,17 @@ namespace Syvalio.QueryBuilder
 
             this.GetSqlOperatorLimiters(expression.CompareOperation, ref startLimit, ref endLimit);
 
-            if (!expression.RightExpression.StartsWith(startLimit))
+            // A null right side is written as NULL, after the operator became IS above.
+            string rightExpression = expression.RightExpression ?? Expression.NullString;
+
+            if (!rightExpression.StartsWith(startLimit))
             {
                 sb.Append(startLimit);
             }
 
-            sb.Append(expression.RightExpression);
+            sb.Append(rightExpression);
 
-            if (!expression.RightExpression.EndsWith(endLimit))
+            if (!rightExpression.EndsWith(endLimit))
             {
                 sb.Append(endLimit);
             }
@@ -548,7 +551,7 @@ namespace Syvalio.QueryBuilder
             }
             else if (value is DateTime)
             {
-                result = "'" + ((DateTime)value).ToString("yyyyMMdd HH:mm:ss") + "'";
+                result = "'" + ((DateTime)value).ToString("yyyyMMdd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
             }
             else if (value == null)
             {
@@ -567,7 +570,8 @@ namespace Syvalio.QueryBuilder
                     expressionType = QueryProcessor.Current.GetBestMatchedExpressionType(result);
                 }
 
-                if (expressionType == ExpressionType.Primitive && !result.StartsWith("'") && !QueryProcessor.Current.IsSqlFunction(result))
+                // A Primitive value is always data, even when it looks like a function call.
+                if (expressionType == ExpressionType.Primitive && !result.StartsWith("'"))
                 {
                     result = result.Replace("'", "''");
                     result = "'" + result + "'";
@@ -575,11 +579,11 @@ namespace Syvalio.QueryBuilder
             }
             else if (value is double)
             {
-                result = ((double)value).ToString("f", nf); ;
+                result = ((double)value).ToString("R", nf); ;
             }
             else if (value is float)
             {
-                result = ((float)value).ToString("f", nf); ;
+                result = ((float)value).ToString("R", nf); ;
             }
             else if (value is Builder)
             {
@@ -587,7 +591,8 @@ namespace Syvalio.QueryBuilder
             }
             else
             {
-                result = value.ToString();
+                // Numbers such as decimals keep a "." separator whatever the current culture.
+                result = Convert.ToString(value, CultureInfo.InvariantCulture);
             }
             
             return result;
@@ -615,7 +620,7 @@ namespace Syvalio.QueryBuilder
             }
             else
             {
-                throw new ArgumentException("TableSource", "Join table source not set");
+                throw new ArgumentException("Join table source not set", "TableSource");
             }
 
             if (joinTable.SearchCondition != null)
@@ -944,7 +949,7 @@ namespace Syvalio.QueryBuilder
             }
             else if (throwExceptionIfEmpty)
             {
-                throw new ArgumentNullException(expressionName, string.Format(CultureInfo.InvariantCulture, "Clause must be defined", new object[] { expressionName }));
+                throw new ArgumentNullException(expressionName, string.Format(CultureInfo.InvariantCulture, "{0} clause must be defined", new object[] { expressionName }));
             }
         }
 
@@ -1096,7 +1101,8 @@ namespace Syvalio.QueryBuilder
 
             ExpressionType type = ExpressionType.Unknown;
                       
-            if (expression.IndexOf(' ') >= 0)
+            // A string with spaces is data unless it is a subquery or a CASE expression.
+            if (IsExpressionSubQueryOrFunction(expression))
             {
                 type = ExpressionType.Complex;
             }

@@ -123,6 +123,7 @@ namespace Syvalio.QueryBuilder
             newSelectClause.selectList = this.selectList != null ? (SqlFieldCollection)this.selectList.Clone() : null;
             newSelectClause.limit = this.limit;
             newSelectClause.offset = this.offset;
+            newSelectClause.enableCalculateFoundRows = this.enableCalculateFoundRows;
             return newSelectClause;
         }
 

@@ -77,7 +77,7 @@ namespace Syvalio.QueryBuilder
         {
             if (tableName == null)
             {
-                throw new ArgumentNullException("TableName cannot be empty", "TableName");
+                throw new ArgumentNullException("TableName", "TableName cannot be empty");
             }
 
             return QueryProcessor.Current.Process(this);

@@ -16,6 +16,27 @@ namespace Syvalio.Tests
             SelectBuilder builder = new SelectBuilder("Id, Name AS n", "Customer");
             builder.Filters.Add("Age", SqlOperator.Greater, 18);
             Assert.Equal("SELECT Id,Name AS n\nFROM `Customer`\nWHERE (Age > 18)\n", builder.ToString());
+            builder.Select.EnableCalculateFoundRows = true;
+            Assert.StartsWith("SELECT SQL_CALC_FOUND_ROWS Id", ((SelectBuilder)builder.Clone()).ToString());
+        }
+
+        [Fact]
+        public void ValuesAreRenderedAsLiteralsUnlessGivenAsSql()
+        {
+            SelectBuilder b = new SelectBuilder("*", "T");
+            b.Filters.Add("Name", "Ann Lee");
+            b.Filters.Add("Nick", SqlOperator.Equals, "Charles (Chuck)", ExpressionType.Primitive);
+            Assert.Equal("SELECT *\nFROM `T`\nWHERE (Name = 'Ann Lee') AND (Nick = 'Charles (Chuck)')\n", b.ToString());
+            Assert.Equal("Col IS NULL", new CompareExpression("Col", SqlOperator.Equals, 1) { RightExpression = null }.ToString());
+
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(new[] { "1.125", "0.375", "2.5" }, new[] { Expression.GetStringValue(1.125),
+                    Expression.GetStringValue(0.375f), Expression.GetStringValue(2.5m) });
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         private static SelectBuilder FullSelect()
@@ -87,6 +108,7 @@ namespace Syvalio.Tests
         {
             Assert.Equal("SELECT Id\nFROM `T`\nORDER BY Id ASC\nLIMIT 10\n", Paged(10, 0).ToString());
             Assert.Equal("SELECT Id\nFROM `T`\nORDER BY Id ASC\nLIMIT 10\nOFFSET 20\n", Paged(10, 20).ToString());
+            Assert.Equal("SELECT Id\nFROM `T`\nORDER BY Id ASC\nLIMIT 18446744073709551615\nOFFSET 20\n", Paged(-1, 20).ToString());
         }
 
         [Fact]
@@ -103,7 +125,7 @@ namespace Syvalio.Tests
             TestSetup.Use(Dialects.MSSql2005Dialect);
             Assert.Equal("SELECT TOP 10 Id\nFROM [T]\nORDER BY Id ASC\n", Paged(10, 0).ToString());
             Assert.Equal("WITH [__pagedQuery__] AS (\nSELECT ROW_NUMBER() OVER(ORDER BY Id ASC) AS RowNumber,Id\nFROM [T]\n)\n"
-                + "SELECT *\nFROM [__pagedQuery__]\nWHERE (RowNumber >= 21) AND (RowNumber <= 30)\n", Paged(10, 20).ToString());
+                + "SELECT *\nFROM [__pagedQuery__]\nWHERE (RowNumber >= 21) AND (RowNumber <= 30)\nORDER BY RowNumber ASC\n", Paged(10, 20).ToString());
         }
 
         [Fact]
@@ -119,9 +141,10 @@ namespace Syvalio.Tests
         }
 
         [Fact]
-        public void OrderDirectionIsOnlyASeparateWord()
+        public void OrderExpressionSplitsIntoItemsWithDirections()
         {
             Assert.Equal("ORDER BY UnitDesc ASC,Name DESC,Age ASC", new OrderByClause("UnitDesc, Name desc, Age ASC").ToString());
+            Assert.Equal("ORDER BY IFNULL(Nick, Name) DESC,Id ASC", new OrderByClause("IFNULL(Nick, Name) DESC, Id,").ToString());
         }
 
         [Fact]
@@ -135,6 +158,7 @@ namespace Syvalio.Tests
 
             b.Insert.InsertType = InsertTypes.OnlyFieldsAndParameters;
             Assert.Equal("INSERT INTO `Customer` (`Name`, `Age`, `Email`) VALUES (O'Neil, 30, ?Email)", b.ToString());
+            Assert.Equal(b.ToString(), ((InsertBuilder)b.Clone()).ToString());
         }
 
         [Fact]
