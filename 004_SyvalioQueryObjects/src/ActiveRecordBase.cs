@@ -7,6 +7,7 @@ using System.Collections.Generic;
 
 using Syvalio.QueryBuilder;
 using Syvalio.QueryExecutor;
+using Syvalio.QueryFramework;
 
 namespace Syvalio.QueryObjects
 {
@@ -471,7 +472,10 @@ namespace Syvalio.QueryObjects
 
             // firstResult is treated as 1-based, because 1 is subtracted from it before it becomes
             // the offset. For example, firstResult 3 with maxResults 5 gives offset 2 and limit 5,
-            // which returns rows 3 to 7.
+            // which returns rows 3 to 7. A firstResult below 1, as the 0 that SlicedFindAllOrdered
+            // allows, starts at the first row.
+            if (firstResult < 1)
+                firstResult = 1;
             SelectBuilder builder = ActiveRecordBase.GetSelectBuilder(type, orders, filters);
             /*
              * Restamos 1 a firstResult, pues arranca desde 0
@@ -481,7 +485,7 @@ namespace Syvalio.QueryObjects
 
             int max = firstResult + maxResults;
             // If firstResult + maxResults overflows Int32 and wraps negative, the sum is clamped
-            // to Int32.MaxValue.
+            // to Int32.MaxValue, which then bounds the limit without OFFSET support.
             if (max < 0)
                 max = Int32.MaxValue;
 
@@ -506,7 +510,7 @@ namespace Syvalio.QueryObjects
                 // maxResults 5 gives newFirstResult 2, a limit of 7, and copies indices 2 to 6,
                 // which is 5 objects.
                 int newFirstResult = firstResult - 1;
-                int newMaxResults = newFirstResult + maxResults;
+                int newMaxResults = max - 1;
                 int countResultados = newMaxResults - 1;
 
                 builder.Select.Limit = newMaxResults;
@@ -810,7 +814,11 @@ namespace Syvalio.QueryObjects
                         // ExecuteScalar returns it so it can be written to the key property.
                         // Because it is one batch, the insert and the read share the same
                         // connection or transaction.
-                        commandText = commandText + ";" + "SELECT @@Identity";
+                        // SQL Server reads the identity of this insert's scope, not one that a
+                        // trigger made in another table.
+                        bool sqlServer = QueryObjectsConfiguration.Dialect == Dialects.MSSql2000Dialect
+                            || QueryObjectsConfiguration.Dialect == Dialects.MSSql2005Dialect;
+                        commandText = commandText + ";" + (sqlServer ? "SELECT SCOPE_IDENTITY()" : "SELECT @@Identity");
                         Object identity = ActiveRecordBase.ExecuteScalar(objActiveRecord.Session, commandText, parameters);
                         /* Actualizamos la propiedad del objeto */
                         objActiveRecord.Schema.PrimaryKey.SetValue(objActiveRecord, identity);

@@ -33,13 +33,14 @@ namespace Syvalio.QueryObjects
       
         /// <summary>
         /// A bare ColumnType is given the "System." prefix, so "Int32" becomes System.Int32. An
-        /// unknown name makes Type.GetType return null, and ChangeType then throws.
+        /// unknown name makes Type.GetType return null, and ChangeType then throws. A null value stays
+        /// null.
         /// </summary>
         public virtual Object GetValue(Object instance)
         {
             Object value = PropertyInfo.GetValue(instance, null);
 
-            if (this.ColumnPropertyAttribute.ColumnType != null)
+            if (value != null && this.ColumnPropertyAttribute.ColumnType != null)
             {
                 String columnType = this.ColumnPropertyAttribute.ColumnType;
                 if (columnType.IndexOf(".") < 0)

@@ -146,15 +146,18 @@ namespace Syvalio.QueryObjects
         public static QueryObjectSchema GetSchema(Type objectType)
         {
             // A schema is built on the first request for its type and returned from the cache
-            // after that.
-            if (!Cache.ContainsKey(objectType))
+            // after that. The lock that ResetCache takes keeps threads and a reset apart.
+            lock (syncLock)
             {
-                // create a new schema for that type and add it to the cache
-                QueryObjectSchema schema = new QueryObjectSchema(objectType);
-                Cache[objectType] = schema;
-            }
+                if (!Cache.ContainsKey(objectType))
+                {
+                    // create a new schema for that type and add it to the cache
+                    QueryObjectSchema schema = new QueryObjectSchema(objectType);
+                    Cache[objectType] = schema;
+                }
 
-            return Cache[objectType];
+                return Cache[objectType];
+            }
         }
 
         internal static QueryObjectSchemaCache Cache

@@ -8,8 +8,8 @@ namespace Syvalio.QueryObjects
 {
     /// <summary>
     /// Wraps one connection and an optional transaction. autoClose is true when the session must
-    /// close the connection itself; a connection that was already open when Connect ran belongs to
-    /// the caller.
+    /// close the connection itself; a connection that was already open before the session opened it
+    /// belongs to the caller.
     /// </summary>
     public class Session : IDisposable
     {
@@ -142,9 +142,10 @@ namespace Syvalio.QueryObjects
                 connection = Database.CreateConnection(QueryObjectsConfiguration.ConnectionString);
 				autoClose = true;
 			}
-			else if (connection.State == ConnectionState.Open)
+			else if (connection.State == ConnectionState.Open && !autoClose)
 			{
-				// A connection that is already open belongs to the caller and is left open.
+				// A connection that was open before the session opened it belongs to the caller and
+				// is left open; one the session opened stays its own.
 				autoClose = false;
 			}
 			else

@@ -33,6 +33,7 @@ namespace Syvalio.Tests
     {
         [PrimaryKey(PrimaryKeyType.Assigned)] public string Code { get; set; }
         [Property] public string Name { get; set; }
+        [Property(ColumnType = "Int32")] public string Population { get; set; }
     }
 
     public class QueryObjectsTests
@@ -46,7 +47,7 @@ namespace Syvalio.Tests
             Database.ExecuteNonQuery(Cs, "DROP TABLE IF EXISTS ArCustomer, ArCountry");
             Database.ExecuteNonQuery(Cs, "CREATE TABLE ArCustomer (Id INT AUTO_INCREMENT PRIMARY KEY, Name VARCHAR(50),"
                 + " Kind INT, Born DATETIME, Code VARCHAR(10), Note VARCHAR(50) DEFAULT 'none') ENGINE=InnoDB");
-            Database.ExecuteNonQuery(Cs, "CREATE TABLE ArCountry (Code VARCHAR(10) PRIMARY KEY, Name VARCHAR(50))");
+            Database.ExecuteNonQuery(Cs, "CREATE TABLE ArCountry (Code VARCHAR(10) PRIMARY KEY, Name VARCHAR(50), Population INT)");
         }
 
         private static ArCustomer Saved(string name, Level level)
@@ -97,10 +98,13 @@ namespace Syvalio.Tests
             Assert.False(country.Exists());
             country.Save();
             Assert.True(country.Exists());
+            Assert.Null(ArCountry.FindByPrimaryKey("AR").Population);
             country.Name = "Argentine Republic";
+            country.Population = "45";
             country.Save();
             Assert.Equal(1, ArCountry.CountAll());
             Assert.Equal("Argentine Republic", ArCountry.FindByPrimaryKey("AR").Name);
+            Assert.Equal("45", ArCountry.FindByPrimaryKey("AR").Population);
         }
 
         [Fact]
@@ -164,6 +168,14 @@ namespace Syvalio.Tests
             Assert.Equal(new[] { "B", "C" }, Names(ArCustomer.SlicedFindAll(2, 2, new OrderItemsCollection("Name"))));
             Assert.Equal(new[] { "C", "B" }, Names(ArCustomer.SlicedFindAllOrdered(2, 2, "Name DESC")));
             Assert.Equal(4, ArCustomer.SlicedFindAllOrdered(0, 0, "Name").Length);
+            Assert.Equal(new[] { "A", "B" }, Names(ArCustomer.SlicedFindAllOrdered(0, 2, "Name")));
+
+            // A dialect without OFFSET slices in memory; the MySQL processor and provider already
+            // made go on rendering and running the query.
+            QueryFrameworkConfiguration.Dialect = Dialects.OleDb;
+            Assert.Equal(new[] { "B", "C" }, Names(ArCustomer.SlicedFindAll(2, 2, new OrderItemsCollection("Name"))));
+            Assert.Equal(new[] { "A", "B" }, Names(ArCustomer.SlicedFindAllOrdered(0, 2, "Name")));
+            Assert.Equal(new[] { "C", "D" }, Names(ArCustomer.SlicedFindAllOrdered(3, 0, "Name")));
         }
 
         [Fact]
@@ -226,6 +238,7 @@ namespace Syvalio.Tests
         public void SessionClosesOnlyTheConnectionItOpened()
         {
             Session own = new SessionFactory().OpenSession();
+            own.Open();
             own.Open();
             Assert.True(own.IsOpen);
             own.Dispose();
