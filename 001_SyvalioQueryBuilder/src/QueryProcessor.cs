@@ -1101,7 +1101,7 @@ namespace Syvalio.QueryBuilder
 
             ExpressionType type = ExpressionType.Unknown;
                       
-            // A string with spaces is data unless it is a subquery or a CASE expression.
+            // A subquery or a CASE expression is SQL; other text with spaces, such as a name, is not.
             if (IsExpressionSubQueryOrFunction(expression))
             {
                 type = ExpressionType.Complex;

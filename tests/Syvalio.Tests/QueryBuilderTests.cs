@@ -1,5 +1,7 @@
 using System;
 using System.Configuration;
+using System.Globalization;
+using System.Threading;
 using Syvalio.QueryBuilder;
 using Syvalio.QueryFramework;
 using Xunit;
@@ -29,14 +31,14 @@ namespace Syvalio.Tests
             Assert.Equal("SELECT *\nFROM `T`\nWHERE (Name = 'Ann Lee') AND (Nick = 'Charles (Chuck)')\n", b.ToString());
             Assert.Equal("Col IS NULL", new CompareExpression("Col", SqlOperator.Equals, 1) { RightExpression = null }.ToString());
 
-            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             try
             {
                 Assert.Equal(new[] { "1.125", "0.375", "2.5" }, new[] { Expression.GetStringValue(1.125),
                     Expression.GetStringValue(0.375f), Expression.GetStringValue(2.5m) });
             }
-            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         private static SelectBuilder FullSelect()
