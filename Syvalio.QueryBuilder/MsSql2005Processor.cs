@@ -73,31 +73,31 @@ namespace Syvalio.QueryBuilder
 
       // The inner query numbers every row; limit, offset and order are removed here and applied by
       // the outer query instead.
-      SelectBuilder selectBuilder1 = (SelectBuilder) selectBuilder.Clone();
-      selectBuilder1.Fields.Insert(0, rowNumberField);
-      selectBuilder1.Select.Limit = -1;
+      SelectBuilder innerSelectBuilder = (SelectBuilder) selectBuilder.Clone();
+      innerSelectBuilder.Fields.Insert(0, rowNumberField);
+      innerSelectBuilder.Select.Limit = -1;
       // Without this reset the inner base.Process call would see an offset again.
-      selectBuilder1.Select.Offset = 0; // reset offset, without this all data will be lost
+      innerSelectBuilder.Select.Offset = 0; // reset offset, without this all data will be lost
       // The order already lives in the OVER clause.
-      selectBuilder1.OrderBy.Fields.Clear();
+      innerSelectBuilder.OrderBy.Fields.Clear();
 
-      SelectBuilder selectBuilder2 = new SelectBuilder();
-      selectBuilder2.TableName = cteName;
-      selectBuilder2.Fields.Add("*");
-      selectBuilder2.Where.Filters.Add("RowNumber", SqlOperator.GreaterOrEqual, lowerRowLimit);
+      SelectBuilder outerSelectBuilder = new SelectBuilder();
+      outerSelectBuilder.TableName = cteName;
+      outerSelectBuilder.Fields.Add("*");
+      outerSelectBuilder.Where.Filters.Add("RowNumber", SqlOperator.GreaterOrEqual, lowerRowLimit);
 
       if (selectBuilder.Select.Limit >= 0)
       {
         // Check for overflow!!!
         int upperRowLimit = offset + selectBuilder.Select.Limit;
         if (upperRowLimit < 0) { upperRowLimit = int.MaxValue; } // Overflow
-        selectBuilder2.Where.Filters.Add("RowNumber", SqlOperator.LessOrEqual, upperRowLimit);
+        outerSelectBuilder.Where.Filters.Add("RowNumber", SqlOperator.LessOrEqual, upperRowLimit);
       }
       // The page keeps the requested order, which the row numbers follow.
-      selectBuilder2.OrderFields.Add("RowNumber");
+      outerSelectBuilder.OrderFields.Add("RowNumber");
 
-      string preQuery = base.Process(selectBuilder1); // base is needed: Process should generate a row list in this case
-      string query = base.Process(selectBuilder2); // base is needed: Process should generate a row list in this case
+      string preQuery = base.Process(innerSelectBuilder); // base is needed: Process should generate a row list in this case
+      string query = base.Process(outerSelectBuilder); // base is needed: Process should generate a row list in this case
 
       StringBuilder queryBuilder = new StringBuilder();
       // Output shape: WITH [__pagedQuery__] AS (inner query) followed by the outer select on

@@ -779,9 +779,9 @@ namespace Syvalio.QueryBuilder
                     sb.Append("GROUP BY ");
                 }
 
-                SqlField f1 = (SqlField)groupByClause.Fields[i].Clone();
-                f1.Alias = null;
-                sb.Append(f1.ToString());
+                SqlField field = (SqlField)groupByClause.Fields[i].Clone();
+                field.Alias = null;
+                sb.Append(field.ToString());
 
                 if (i < (groupByClause.Fields.Count) - 1)
                 {

@@ -511,7 +511,7 @@ namespace Syvalio.QueryObjects
                 // which is 5 objects.
                 int newFirstResult = firstResult - 1;
                 int newMaxResults = max - 1;
-                int countResultados = newMaxResults - 1;
+                int lastResultIndex = newMaxResults - 1;
 
                 builder.Select.Limit = newMaxResults;
 
@@ -525,7 +525,7 @@ namespace Syvalio.QueryObjects
                 arrayList = new ArrayList();
                 // The bound on arrayListAux.Count stops the copy early when the table has fewer
                 // rows than the requested slice.
-                for (int i = newFirstResult; i <= countResultados && i < arrayListAux.Count; i++)
+                for (int i = newFirstResult; i <= lastResultIndex && i < arrayListAux.Count; i++)
                 {
                     arrayList.Add(arrayListAux[i]);
                 }
@@ -952,7 +952,7 @@ namespace Syvalio.QueryObjects
 
             SaveBuilder builder;
 
-            bool isInsert = false;
+            bool isUpdate = false;
 
             /* 
              * Obtenemos el tipo de clave primaria 
@@ -967,11 +967,11 @@ namespace Syvalio.QueryObjects
                         {
                             if (identityValue > 0)
                             {
-                                isInsert = true;
+                                isUpdate = true;
                             }
                             else
                             {
-                                isInsert = false;
+                                isUpdate = false;
                             }
                         }
                         else
@@ -988,14 +988,14 @@ namespace Syvalio.QueryObjects
                      */
                     if (ActiveRecordBase.Exists(instance))
                     {
-                        isInsert = true;
+                        isUpdate = true;
                     }
                     break;
             }
 
-            // Despite the flag's name, true here builds an UpdateBuilder filtered on the primary
-            // key, and false builds an InsertBuilder.
-            if (isInsert)
+            // An existing object gets an UpdateBuilder filtered on the primary key, a new one an
+            // InsertBuilder.
+            if (isUpdate)
             {
                 /* 
                  * Actualizamos el objeto porque ya existe 
