@@ -18,8 +18,7 @@ namespace Syvalio.QueryBuilder
         public object Clone()
         {
             // The clause has no state of its own, so a new, empty instance is a full copy.
-            DeleteClause retVal = new DeleteClause();
-            return retVal;
+            return new DeleteClause();
         }
 
         #endregion

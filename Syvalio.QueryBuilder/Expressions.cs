@@ -112,8 +112,7 @@ namespace Syvalio.QueryBuilder
     {
       // The stored sides are already rendered, and this constructor passes them back as Complex,
       // so they are not converted a second time.
-      CompareExpression result = new CompareExpression(this.leftExpression, this.compareOperation, this.rightExpression);
-      return result;
+      return new CompareExpression(this.leftExpression, this.compareOperation, this.rightExpression);
     }
   }
 }

@@ -156,7 +156,7 @@ namespace Syvalio.QueryBuilder
             JoinTable jt = new JoinTable();
             jt.joinType = joinType;
             jt.tableSource = (TableSource)TableSource.Clone();
-            jt.searchCondition = (Syvalio.QueryBuilder.SearchCondition)SearchCondition.Clone();
+            jt.searchCondition = (SearchCondition)SearchCondition.Clone();
 
             return jt;
         }

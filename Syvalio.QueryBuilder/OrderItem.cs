@@ -115,8 +115,7 @@ namespace Syvalio.QueryBuilder
 
     public object Clone()
     {
-      OrderItem item = new OrderItem((SqlField)this.sqlField.Clone(), this.Direction);
-      return item;
+      return new OrderItem((SqlField)this.sqlField.Clone(), this.Direction);
     }
   }
 }

@@ -579,11 +579,11 @@ namespace Syvalio.QueryBuilder
             }
             else if (value is double)
             {
-                result = ((double)value).ToString("R", nf); ;
+                result = ((double)value).ToString("R", nf);
             }
             else if (value is float)
             {
-                result = ((float)value).ToString("R", nf); ;
+                result = ((float)value).ToString("R", nf);
             }
             else if (value is Builder)
             {

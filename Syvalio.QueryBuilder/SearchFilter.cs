@@ -66,8 +66,7 @@ namespace Syvalio.QueryBuilder
     {
       // The clone keeps only the rendered text, so later edits cannot reach the typed comparison
       // parts.
-      SearchFilter result = new SearchFilter(this.ExternalUnion, this.Negative, this.Expression.ToString());
-      return result;
+      return new SearchFilter(this.ExternalUnion, this.Negative, this.Expression.ToString());
     }
 
     public override string GetPredicateExpression()

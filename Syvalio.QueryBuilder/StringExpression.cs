@@ -15,8 +15,7 @@ namespace Syvalio.QueryBuilder
     public override object Clone()
     {
       // Only the string reference is copied; strings are immutable, so sharing it is harmless.
-      StringExpression result = new StringExpression(this.Expression);
-      return result;
+      return new StringExpression(this.Expression);
     }
 
     public string Expression

@@ -93,9 +93,7 @@ namespace Syvalio.QueryBuilder
         /// </summary>
         public Object Clone()
         {
-            TableSource ts = new TableSource(TableName, Alias);
-
-            return ts;
+            return new TableSource(TableName, Alias);
         }
 
         private String tableName = null;

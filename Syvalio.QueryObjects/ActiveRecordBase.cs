@@ -576,9 +576,7 @@ namespace Syvalio.QueryObjects
                 }
             }
             // CountAll also passes a null session, so the count runs outside any transaction.
-            int countResultados = Convert.ToInt32(ActiveRecordBase.ExecuteScalar(null, sbCount.ToString()));
-
-            return countResultados;
+            return Convert.ToInt32(ActiveRecordBase.ExecuteScalar(null, sbCount.ToString()));
         }
         #endregion
 
@@ -1036,9 +1034,7 @@ namespace Syvalio.QueryObjects
                 throw new QueryObjectsException("There is no key in this object");
             }
 
-            DeleteBuilder builder = new DeleteBuilder(instance.Schema.TableName);
-
-            return builder;
+            return new DeleteBuilder(instance.Schema.TableName);
         }
         #endregion
         #region Exists

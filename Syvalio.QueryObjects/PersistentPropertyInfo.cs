@@ -22,7 +22,7 @@ namespace Syvalio.QueryObjects
             this.propertyAttribute = propertyAttribute;
         }
 
-        public new PropertyAttribute PropertyAttribute
+        public PropertyAttribute PropertyAttribute
         {
             get { return this.propertyAttribute; }
         }

@@ -24,7 +24,7 @@ namespace Syvalio.QueryObjects
             this.primaryKeyAttribute = primaryKeyAttribute;
         }
 
-        public new PrimaryKeyAttribute PrimaryKeyAttribute
+        public PrimaryKeyAttribute PrimaryKeyAttribute
         {
             get { return this.primaryKeyAttribute; }
         }

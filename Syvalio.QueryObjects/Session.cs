@@ -78,7 +78,7 @@ namespace Syvalio.QueryObjects
                 {
                     return true;
                 }
-                return false;;
+                return false;
             }
         }     
      

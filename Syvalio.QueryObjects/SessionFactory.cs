@@ -42,8 +42,7 @@ namespace Syvalio.QueryObjects
 
         public Session OpenSession(DbConnection connection)
         {
-            Session session = new Session(connection);
-            return session;
+            return new Session(connection);
         }
     }
 }

@@ -225,22 +225,19 @@ namespace Syvalio.QueryExecutor.OleDb
         {
             // The "as" cast gives a null connection instead of throwing when the connection
             // belongs to another provider. The error then only appears when the command runs.
-            OleDbCommand command = new OleDbCommand(commandText, connection as OleDbConnection);
-            return command;
+            return new OleDbCommand(commandText, connection as OleDbConnection);
         }
 
         public override DbDataAdapter CreateDataAdapter(DbCommand command)
         {
-            OleDbDataAdapter adapter = new OleDbDataAdapter(command as OleDbCommand);
-            return adapter;
+            return new OleDbDataAdapter(command as OleDbCommand);
         }
 
         public override DbDataAdapter CreateDataAdapter(string commandText, 
             DbConnection connection)
         {
-            OleDbDataAdapter adapter = new OleDbDataAdapter(commandText, 
+            return new OleDbDataAdapter(commandText, 
                 connection as OleDbConnection);
-            return adapter;
         }
 
         public override DbParameter CreateParameter(string parameterName, 
